@@ -13,6 +13,7 @@ using SynAndDBTransfer.UpdateAuto;
 using System.Configuration;
 using System.Net;
 using System.Security.Cryptography;
+using AuToUpdate;
 
 namespace SynAndDBTransfer.Common
 {
@@ -777,6 +778,7 @@ namespace SynAndDBTransfer.Common
         public void transferDatebydate(Header header,string orgid,string branchid, string date)
         {
             Transport transport = new Transport();
+            transport.Open();
             
                 DataSet ds = new DataSet();
                 foreach (string strTable in CloudMap.QueryStr.Keys)
@@ -820,6 +822,7 @@ namespace SynAndDBTransfer.Common
                 {
                     LogMessageToFile(ex.Message);
                 } 
+                transport.Close();
         } 
         #endregion
 

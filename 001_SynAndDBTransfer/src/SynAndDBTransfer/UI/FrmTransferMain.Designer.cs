@@ -30,6 +30,7 @@ namespace SynAndDBTransfer.UI
             this.syntimer = new System.Windows.Forms.Timer(this.components);
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.btnset = new System.Windows.Forms.Button();
+            this.btnVerification = new System.Windows.Forms.Button();
             this.btnExit = new System.Windows.Forms.Button();
             this.lbVersion = new System.Windows.Forms.Label();
             this.groupBox1.SuspendLayout();
@@ -51,6 +52,7 @@ namespace SynAndDBTransfer.UI
             // 
             this.groupBox1.BackgroundImage = global::SynAndDBTransfer.Properties.Resources.backgroud;
             this.groupBox1.Controls.Add(this.btnset);
+            this.groupBox1.Controls.Add(this.btnVerification);
             this.groupBox1.Controls.Add(this.btnExit);
             this.groupBox1.Controls.Add(this.lbVersion);
             this.groupBox1.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -69,6 +71,16 @@ namespace SynAndDBTransfer.UI
             this.btnset.Text = "设置";
             this.btnset.UseVisualStyleBackColor = true;
             this.btnset.Click += new System.EventHandler(this.btnset_Click);
+            // 
+            // btnVerification
+            // 
+            this.btnVerification.Location = new System.Drawing.Point(87, 20);
+            this.btnVerification.Name = "btnVerification";
+            this.btnVerification.Size = new System.Drawing.Size(75, 39);
+            this.btnVerification.TabIndex = 97;
+            this.btnVerification.Text = "手动传输";
+            this.btnVerification.UseVisualStyleBackColor = true;
+            this.btnVerification.Click += new System.EventHandler(this.btnVerification_Click);
             // 
             // btnExit
             // 
@@ -122,5 +134,6 @@ namespace SynAndDBTransfer.UI
         private System.Windows.Forms.Button btnExit;
         private System.Windows.Forms.Label lbVersion;
         private System.Windows.Forms.Button btnset;
+        private System.Windows.Forms.Button btnVerification;
     }
 }

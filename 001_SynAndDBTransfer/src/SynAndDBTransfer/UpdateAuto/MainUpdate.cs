@@ -8,6 +8,7 @@ using System.IO;
 using System.Net;
 using System.Collections;
 using System.Security.Cryptography;
+using AuToUpdate;
 using SynAndDBTransfer.Common;
 
 namespace SynAndDBTransfer.UpdateAuto
