@@ -76,10 +76,10 @@ namespace Tests
         [Fact]
         public void StartWaitsForTheDatabaseLogsTheFirstFailureAndGoesOn()
         {
+            Verify(Day(0));
             StopSql();
             Thread later = new Thread(() => { Thread.Sleep(4000); StartSql(); });
             later.Start();
-            OnOpen("FrmVerification", form => form.Close());
             FrmTransferMain main = OpenMain();
             try
             {

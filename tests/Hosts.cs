@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
@@ -86,14 +87,36 @@ namespace Tests
                 values.Select((v, i) => new SqlParameter("@p" + i, v)).ToArray());
         }
 
-        /// <summary>Records the branch as verified, as the verification dialog does.</summary>
-        public void Verify()
+        /// <summary>Records the branch as verified, as the verification dialog does, and the dates a
+        /// finished first upload leaves when lastUpload is given.</summary>
+        public void Verify(string lastUpload = null)
         {
+            if (lastUpload != null)
+            {
+                foreach (string table in new[] { "", "meal_bill", "meal_diningtable_status", "crm_clubcards", "cp_dish" })
+                    new CommonMethods().WriteIni(Bin + "\\TransferBusiness.ini", table + "TransportDate", "Value", lastUpload);
+            }
             Sql("INSERT INTO dbo.HotelEnvironmentSettings (ParamCode, ParamValue) VALUES ('CloudOrgId', 'O1')");
             Sql("INSERT INTO dbo.HotelEnvironmentSettings (ParamCode, ParamValue) VALUES ('CloudBranchId', 'B1')");
         }
 
         public string CloudDir { get { return Path.Combine(Dir, "cloud"); } }
+
+        public static string Day(int offset)
+        {
+            return DateTime.Now.Date.AddDays(offset).ToString("yyyy-MM-dd");
+        }
+
+        public void Bill(int id, string no, string openTime, double amount = 10)
+        {
+            Sql("INSERT INTO dbo.Bill VALUES (@p0, @p1, 'T1', 2, @p2, @p3, @p4)", id, no, amount, openTime, openTime.Substring(0, 10));
+        }
+
+        /// <summary>The third value (bill, card or dish number) of each row a call sent.</summary>
+        public static List<string> Sent(Dictionary<string, object> call)
+        {
+            return Rows(call).Select(r => r[2]).ToList();
+        }
 
         /// <summary>The calls the cloud stand-in recorded, oldest first.</summary>
         public List<Dictionary<string, object>> Calls(string method = null, string business = null)
@@ -115,7 +138,12 @@ namespace Tests
         /// <summary>The rows of a synBigData or synCuData call, each as its values.</summary>
         public static List<List<string>> Rows(Dictionary<string, object> call)
         {
-            return ((object[])call["values"]).Select(r => ((object[])r).Select(v => (string)v).ToList()).ToList();
+            return ((IEnumerable)call["values"]).Cast<object>().Select(Strings).ToList();
+        }
+
+        public static List<string> Strings(object list)
+        {
+            return ((IEnumerable)list).Cast<string>().ToList();
         }
 
         public static T Get<T>(object target, string field)
@@ -182,7 +210,6 @@ namespace Tests
         {
             FrmTransferMain main = new FrmTransferMain();
             Set(main, "isStop", polling);
-            main.WindowState = FormWindowState.Normal;
             main.Show();
             return main;
         }
