@@ -78,7 +78,13 @@ namespace Tests
         {
             Verify(Day(0));
             StopSql();
-            Thread later = new Thread(() => { Thread.Sleep(4000); StartSql(); });
+            Thread later = new Thread(() =>
+            {
+                while (!File.Exists(Path.Combine(Bin, "log.txt")))
+                    Thread.Sleep(100);
+                Thread.Sleep(1000);
+                StartSql();
+            });
             later.Start();
             FrmTransferMain main = OpenMain();
             try

@@ -66,19 +66,25 @@ namespace Tests
         {
             Process p = Process.Start(new ProcessStartInfo(exe, "\"" + script + "\" " + port + " \"" + arg + "\"") { UseShellExecute = false });
             processes.Add(p);
+            WaitPort(port);
+            return p;
+        }
+
+        public static void WaitPort(int port)
+        {
             for (int i = 0; i < 200; i++)
             {
                 try
                 {
                     using (new TcpClient("127.0.0.1", port))
-                        return p;
+                        return;
                 }
                 catch (SocketException)
                 {
                     Thread.Sleep(50);
                 }
             }
-            throw new TimeoutException(script + " did not start");
+            throw new TimeoutException("nothing listens on port " + port);
         }
 
         public void Sql(string text, params object[] values)
@@ -214,9 +220,12 @@ namespace Tests
             return main;
         }
 
-        /// <summary>Ends the main window's worker threads and the window.</summary>
+        /// <summary>Lets a first upload finish, then ends the main window's worker threads and the window.</summary>
         public static void CloseMain(FrmTransferMain main)
         {
+            Thread first = Get<Thread>(main, "FirstMain");
+            if (first != null)
+                Pump(() => !first.IsAlive && !Get<FrmProgressBar>(main, "progressForm").Visible);
             foreach (string name in new[] { "FirstMain", "t", "heartThread" })
             {
                 Thread thread = Get<Thread>(main, name);
