@@ -90,7 +90,7 @@ namespace AuToUpdate
                         try
                         {
                             Process process = new Process();
-                            process.StartInfo.FileName = Application.StartupPath + "\\SynAndDBTransfer.exe";
+                            process.StartInfo.FileName = Path.Combine(Application.StartupPath, "SynAndDBTransfer.exe");
                             process.Start();
                         }
                         catch (Exception exc)
@@ -102,7 +102,7 @@ namespace AuToUpdate
                     try
                     {
                         Process process = new Process();
-                        process.StartInfo.FileName = Application.StartupPath + "\\SynAndDBTransfer.exe";
+                        process.StartInfo.FileName = Path.Combine(Application.StartupPath, "SynAndDBTransfer.exe");
                         process.Start();
                     }
                     catch (Exception e)
@@ -118,7 +118,7 @@ namespace AuToUpdate
                     try
                     {
                         Process process = new Process();
-                        process.StartInfo.FileName = Application.StartupPath + "\\SynAndDBTransfer.exe";
+                        process.StartInfo.FileName = Path.Combine(Application.StartupPath, "SynAndDBTransfer.exe");
                         process.Start();
                     }
                     catch (Exception e)

@@ -146,7 +146,7 @@ namespace SynAndDBTransfer.UpdateAuto
                     
                     string path = tempUpdatePath + fileStrName;
                     CreateDirtory(path);
-                    FileStream outStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
+                    FileStream outStream = new FileStream(path, FileMode.Create, FileAccess.Write);
                     outStream.Write(nbytes, 0, nbytes.Length);
                     resStream.Close();
                     resStreamReader.Close();
