@@ -26,7 +26,7 @@ namespace Tests
             FrmSetting setting = new FrmSetting();
             setting.isSet = true;
             setting.Show();
-            Fill(setting, "txtServer", "127.0.0.1,14330", "txtDatabase", "Sunrise", "txtUser", "sa", "txtPassword", "x", "txtIp", "127.0.0.2", "txtPort", "");
+            Fill(setting, "txtServer", "127.0.0.1,14331", "txtDatabase", "Sunrise", "txtUser", "sa", "txtPassword", "x", "txtIp", "127.0.0.2", "txtPort", "");
             List<string> messages = new List<string>();
             AnswerMessageBox(messages);
             Get<Button>(setting, "btnSave").PerformClick();
@@ -39,7 +39,7 @@ namespace Tests
             Assert.Equal("127.0.0.2", CommonMethods.IPAddress);
             Assert.Equal(9091, CommonMethods.Port);
             string saved = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).ConnectionStrings.ConnectionStrings["SynAndDBTransfer.Properties.Settings.SunriseConnectionString"].ConnectionString;
-            Assert.Equal("Data Source=127.0.0.1,14330;Initial Catalog=Sunrise;User ID=sa;Password=x", saved);
+            Assert.Equal("Data Source=127.0.0.1,14331;Initial Catalog=Sunrise;User ID=sa;Password=x", saved);
             setting.Close();
             Assert.False(setting.isSet);
 
@@ -110,6 +110,7 @@ namespace Tests
                 Assert.False(main.IsDisposed);
                 Call(main, "notifyIcon1_MouseDoubleClick", null, null);
                 Assert.True(main.Visible);
+                Assert.Single(Calls("heartBeat"));
                 List<string> messages = new List<string>();
                 AnswerMessageBox(messages);
                 Get<Button>(main, "btnExit").PerformClick();

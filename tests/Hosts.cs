@@ -31,7 +31,7 @@ namespace Tests
         public static readonly string Bin = Application.StartupPath;
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "syn-tests-" + Guid.NewGuid().ToString("N"));
         /// <summary>The port of the connection string in the tests' App.config: Mono reads the .config once.</summary>
-        public const int SqlPort = 14330;
+        public const int SqlPort = 14331;
         public readonly int CloudPort = FreePort();
         readonly List<Process> processes = new List<Process>();
         Process sql;

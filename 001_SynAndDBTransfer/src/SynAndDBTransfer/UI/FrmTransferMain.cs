@@ -195,6 +195,9 @@ namespace SynAndDBTransfer.UI
         /// <param name="e"></param>
         private void FrmTransferMain_Load(object sender, EventArgs e)
         {
+            // Mono raises Load again when the handle is recreated (ShowInTaskbar in
+            // notifyIcon1_MouseDoubleClick); the start must run once, as on .NET.
+            this.Load -= new System.EventHandler(this.FrmTransferMain_Load);
             //开机后先启用升级程序应用   
             commonMethod.SetSetupWindowOpenRun(URL + "\\AuToUpdate.exe", "AuToUpdate", "");
             lbVersion.Text = commonMethod.GetProgramVarsion;
