@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Diagnostics;
 using System.IO;
@@ -42,6 +43,9 @@ namespace Tests
             File.WriteAllText(Path.Combine(server, "UpdateAuto.xml"), List("localhost:" + port, "AuToUpdate.exe", "9.0.0"));
             File.WriteAllText(Path.Combine(server, "AuToUpdate.exe"), "newer updater");
             File.WriteAllText(local, oldList.Replace("localhost:8000", "localhost:" + port));
+            string download = Environment.GetEnvironmentVariable("Temp") + "\\_AuToUpdate_y_x_m_";
+            Directory.CreateDirectory(download);
+            File.WriteAllText(download + "\\AuToUpdate.exe", "an older, longer download left behind");
             Process http = Process.Start(new ProcessStartInfo("python3", "-m http.server " + port + " --bind 127.0.0.1 --directory " + server) { UseShellExecute = false });
             try
             {
