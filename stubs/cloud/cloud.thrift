@@ -1,3 +1,5 @@
+# IDL of the cloud's Thrift service (CloudService) as the tray program calls it; the cloud
+# stand-in (server.py) serves it. Written from the callers in com/lannezo/thrift.
 struct Header { 1: string branchid, 2: string business, 3: string date }
 struct SynData { 1: list<string> keys, 2: list<list<string>> values }
 struct FileBlock { 1: binary content, 2: i64 offset, 3: i32 length }
