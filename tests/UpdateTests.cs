@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using AuToUpdate;
 using MainUpdate = SynAndDBTransfer.UpdateAuto.MainUpdate;
 using Xunit;
@@ -60,6 +62,43 @@ namespace Tests
                 File.WriteAllText(local, oldList);
                 File.WriteAllBytes(updater, oldUpdater);
                 Directory.Delete(server, true);
+            }
+        }
+
+        [Fact]
+        public void TheUpdaterCopiesNewerFilesAndStartsTheTrayProgramAgain()
+        {
+            string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "syn-tests-updater")).FullName;
+            string app = Directory.CreateDirectory(Path.Combine(root, "app")).FullName, server = Directory.CreateDirectory(Path.Combine(root, "server")).FullName;
+            foreach (string file in Directory.GetFiles(Hosts.Bin))
+            {
+                if (!Path.GetFileName(file).StartsWith("Tests") && !Path.GetFileName(file).StartsWith("xunit"))
+                    File.Copy(file, Path.Combine(app, Path.GetFileName(file)));
+            }
+            int port = Hosts.FreePort();
+            string list = File.ReadAllText(Path.Combine(app, "UpdateList.xml")).Replace("localhost:8000", "localhost:" + port);
+            File.WriteAllText(Path.Combine(app, "UpdateList.xml"), list);
+            File.WriteAllText(Path.Combine(server, "UpdateList.xml"), list.Replace("<Files>", "<Files><File Ver=\"1.0.1\" Name=\"notes.txt\" />").Replace("<Version>1.0.0", "<Version>1.0.1"));
+            File.WriteAllText(Path.Combine(server, "notes.txt"), "what is new");
+            Process http = Process.Start(new ProcessStartInfo("python3", "-m http.server " + port + " --bind 127.0.0.1 --directory " + server) { UseShellExecute = false });
+            try
+            {
+                Hosts.WaitPort(port);
+                ProcessStartInfo updater = new ProcessStartInfo("mono", "AuToUpdate.exe") { UseShellExecute = false, WorkingDirectory = app };
+                updater.EnvironmentVariables["Temp"] = root;
+                Assert.True(Process.Start(updater).WaitForExit(60000));
+                Assert.Equal("what is new", File.ReadAllText(Path.Combine(app, "notes.txt")));
+                Assert.Contains("<Version>1.0.1", File.ReadAllText(Path.Combine(app, "UpdateList.xml")));
+                Thread.Sleep(3000);
+                Process tray = Directory.GetDirectories("/proc").Select(d => Path.GetFileName(d)).Where(d => d.All(char.IsDigit))
+                    .Where(pid => File.Exists("/proc/" + pid + "/cmdline") && File.ReadAllText("/proc/" + pid + "/cmdline").Contains(Path.Combine(app, "SynAndDBTransfer.exe")))
+                    .Select(pid => Process.GetProcessById(int.Parse(pid))).Single();
+                tray.Kill();
+            }
+            finally
+            {
+                http.Kill();
+                Directory.Delete(root, true);
             }
         }
     }
