@@ -8,10 +8,11 @@
 # written into DATAFOLDER/files/<fileName>.
 # getbusinessDateByBranch hands out each queued date once: from --dates and from lines
 # "BRANCH YYYY-MM-DD" appended to DATAFOLDER/dates.txt (re-read on every call).
-# To make the next call fail, write "error" (TApplicationException reply) or "timeout"
-# (TimedOutException), optionally followed by a method name to fail only the next call of
-# that method, into DATAFOLDER/fail_next; it is removed when used and that call is
-# recorded as {"method": ..., "failed": "error"|"timeout"} instead of its usual line
+# To make the next call fail, write "error" (TApplicationException reply), "timeout"
+# (TimedOutException) or "reject" (the upload is refused: synBigData, synCuData and synDData
+# return 0), optionally followed by a method name to fail only the next call of that method,
+# into DATAFOLDER/fail_next; it is removed when used and that call is recorded as
+# {"method": ..., "failed": "error"|"timeout"|"reject"} instead of its usual line
 # (an unknown method is recorded as {"method": ..., "failed": "unknown method"}).
 import datetime, json, os, sys, threading
 import thriftpy
@@ -53,6 +54,8 @@ def fail_next(method):
             return
         os.remove(path)
     record(method, failed=kind)
+    if kind == "reject":
+        return True
     if kind == "timeout":
         raise cloud.TimedOutException()
     raise RuntimeError("fail_next requested a failure in " + method)
@@ -116,8 +119,7 @@ class Processor(TProcessor):
             record(api, failed="unknown method")
         else:
             try:
-                fail_next(api)
-                result.success = call()
+                result.success = 0 if fail_next(api) else call()
             except cloud.TimedOutException as e:
                 result.te = e
             except Exception as e:
