@@ -90,6 +90,57 @@ namespace Tests
         }
 
         [Fact]
+        public void PollingTakesATableWithNoRecordedDateFromToday()
+        {
+            Verify();
+            CommonMethods.TransportDate = Day(0);
+            Bill(1, "A1", Day(0) + " 12:00:00");
+            FrmTransferMain main = OpenMain();
+            try
+            {
+                Call(main, "RealTimeTransferDate");
+                Assert.Equal(new[] { "A1" }, Sent(Calls("synCuData", "meal_bill").Single()));
+                Assert.Equal(Day(0), common.businessTransferDate("meal_bill"));
+            }
+            finally
+            {
+                CloseMain(main);
+            }
+        }
+
+        [Fact]
+        public void AFirstUploadThatCannotReachTheCloudMarksNothingAndRunsAgainAtTheNextStart()
+        {
+            Verify();
+            Bill(1, "A1", Day(0) + " 12:00:00");
+            common.WriteIni(Bin + "\\IpAddressOrPort.ini", "Port", "Value", FreePort().ToString());
+            FrmTransferMain main = OpenMain();
+            try
+            {
+                Assert.True(Pump(() => !Get<Thread>(main, "FirstMain").IsAlive && !Get<FrmProgressBar>(main, "progressForm").Visible));
+                Assert.Null(CommonMethods.TransportDate);
+                Assert.Null(common.businessTransferDate("meal_bill"));
+                common.WriteIni(Bin + "\\IpAddressOrPort.ini", "Port", "Value", CloudPort.ToString());
+                Assert.True(Pump(() => Calls("heartBeat").Count == 1, 15));
+            }
+            finally
+            {
+                CloseMain(main);
+            }
+            main = OpenMain();
+            try
+            {
+                Assert.True(Pump(() => !Get<Thread>(main, "FirstMain").IsAlive && !Get<FrmProgressBar>(main, "progressForm").Visible));
+                Assert.Equal(new[] { "A1" }, Sent(Calls("synBigData", "meal_bill").Single()));
+                Assert.Equal(Day(0), CommonMethods.TransportDate);
+            }
+            finally
+            {
+                CloseMain(main);
+            }
+        }
+
+        [Fact]
         public void ADayRolloverResendsTheSkippedDaysThenAdvancesTheDate()
         {
             Verify(Day(0));
@@ -110,6 +161,13 @@ namespace Tests
                 int before = Calls().Count;
                 Call(main, "RealTimeTransferDate");
                 Assert.DoesNotContain(Calls().Skip(before), c => (string)c["method"] == "synBigData");
+
+                // A day that fails does not cost the last skipped day.
+                common.WriteIni(Bin + "\\TransferBusiness.ini", "meal_billTransportDate", "Value", Day(-2));
+                File.WriteAllText(Path.Combine(CloudDir, "fail_next"), "error synBigData");
+                int sent = Calls("synBigData", "meal_bill").Count;
+                Call(main, "RealTimeTransferDate");
+                Assert.Contains("A2", Calls("synBigData", "meal_bill").Skip(sent).SelectMany(Sent));
             }
             finally
             {
@@ -122,6 +180,7 @@ namespace Tests
         {
             Verify(Day(0));
             Bill(1, "A1", Day(0) + " 12:00:00");
+            Bill(2, "A2", Day(0) + " 13:00:00");
             FrmTransferMain main = OpenMain();
             try
             {
@@ -133,6 +192,7 @@ namespace Tests
 
                 Call(main, "RealTimeTransferDate");
                 Assert.Contains(Calls("synCuData"), c => c.ContainsKey("failed"));
+                Assert.Empty(Calls("synCuData", "meal_diningtable_status"));
                 Assert.Equal(history, History("meal_billTod.txt"));
                 Assert.Equal(Day(0) + " 00:00:01", common.businessTransferDate("meal_bill"));
 
@@ -140,6 +200,21 @@ namespace Tests
                 Assert.Contains("A1", Sent(Calls("synCuData", "meal_bill").Last()));
                 Assert.NotEqual(history, History("meal_billTod.txt"));
                 Assert.Equal(Day(0), common.businessTransferDate("meal_bill"));
+
+                // The cloud out of reach ends the pass quietly.
+                Sql("UPDATE dbo.Bill SET Amount = 98 WHERE BillId = 1");
+                Sql("DELETE FROM dbo.Bill WHERE BillId = 2");
+                common.WriteIni(Bin + "\\IpAddressOrPort.ini", "Port", "Value", FreePort().ToString());
+                Call(main, "RealTimeTransferDate");
+                common.WriteIni(Bin + "\\IpAddressOrPort.ini", "Port", "Value", CloudPort.ToString());
+
+                // A delete that goes through does not make up for a refused change.
+                File.WriteAllText(Path.Combine(CloudDir, "fail_next"), "reject synCuData");
+                Call(main, "RealTimeTransferDate");
+                Assert.Equal(new[] { "2" }, Strings(Calls("synDData", "meal_bill").Single()["ids"]));
+                int before = Calls().Count;
+                Call(main, "RealTimeTransferDate");
+                Assert.Equal(new[] { "A1" }, Sent(Calls().Skip(before).Single(c => (string)c["method"] == "synCuData")));
             }
             finally
             {
@@ -160,6 +235,15 @@ namespace Tests
                 var day = Calls("synBigData", "meal_bill").First(c => (string)Header(c)["date"] == Day(-5));
                 Assert.Equal(new[] { "A5" }, Sent(day));
                 Assert.Equal("B1", Header(day)["branchid"]);
+                Assert.Single(Calls("synBigData", "meal_bill"), c => (string)Header(c)["date"] == Day(-5));
+                Assert.Empty(Calls("synBigData", "crm_clubcards"));
+
+                // A table whose query fails does not stop the day's other tables.
+                Sql("ALTER TABLE dbo.Bill RENAME TO BillGone");
+                Sql("INSERT INTO dbo.ClubCard VALUES (1, 'C1', 'Li', 100, @p0)", Day(-4) + " 09:00:00");
+                File.AppendAllText(Path.Combine(CloudDir, "dates.txt"), "B1 " + Day(-4) + "\n");
+                Call(main, "RealTimeTransferDate");
+                Assert.Equal(new[] { "C1" }, Sent(Calls("synBigData", "crm_clubcards").Single()));
             }
             finally
             {
@@ -189,6 +273,19 @@ namespace Tests
                 Call(main, "TimingTimeTransferData");
                 Assert.Equal(new[] { "D5" }, Sent(Calls("synCuData", "cp_dish").Last()));
                 Assert.Equal(new[] { "6" }, Strings(Calls("synDData", "cp_dish").Single()["ids"]));
+
+                // A query that fails sends no deletes.
+                Sql("ALTER TABLE dbo.Dish RENAME TO DishGone");
+                Call(main, "TimingTimeTransferData");
+                Sql("ALTER TABLE dbo.DishGone RENAME TO Dish");
+                Assert.Single(Calls("synDData", "cp_dish"));
+
+                // A refused delete is sent again, whatever the call before it returned.
+                Sql("DELETE FROM dbo.Dish WHERE DishId = 5");
+                File.WriteAllText(Path.Combine(CloudDir, "fail_next"), "reject synDData");
+                Call(main, "TimingTimeTransferData");
+                Call(main, "TimingTimeTransferData");
+                Assert.Equal(new[] { "5" }, Strings(Calls("synDData", "cp_dish").Last()["ids"]));
             }
             finally
             {

@@ -71,6 +71,11 @@ namespace Tests
             Sql("INSERT INTO dbo.BusinessHours VALUES (8, '08', 'Later', '', @p0, @p1, 0)", closed.ToString("HH:00:00"), closed.ToString("HH:59:00"));
             Sql("INSERT INTO dbo.BusinessHours VALUES (9, '09', 'Inactive', '', '00:00:00', '00:00:00', 1)");
             Assert.Equal("7", common.GetNowBusinessHour(CommonMethods.ConnectionStr));
+
+            // A period across midnight, open now in its part after midnight.
+            Sql("DELETE FROM dbo.BusinessHours");
+            Sql("INSERT INTO dbo.BusinessHours VALUES (3, '03', 'Night', '', @p0, @p1, 0)", DateTime.Now.AddSeconds(20).ToString("HH:mm:ss"), DateTime.Now.AddSeconds(10).ToString("HH:mm:ss"));
+            Assert.Equal("3", common.GetNowBusinessHour(CommonMethods.ConnectionStr));
         }
 
         [Fact]

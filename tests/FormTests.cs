@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using SynAndDBTransfer.Common;
 using SynAndDBTransfer.UI;
@@ -136,6 +137,31 @@ namespace Tests
             var day = Calls("synBigData", "meal_bill").First();
             Assert.Equal(Day(-3), Header(day)["date"]);
             Assert.Equal(new[] { "A3" }, Sent(day));
+        }
+
+        [Fact]
+        public void ManualTransferButtonPausesPollingOnlyWhileItsDialogIsOpen()
+        {
+            FrmTransferMain main = new FrmTransferMain();
+            bool stop = false;
+            Thread polling = new Thread(() => { while (!stop) Thread.Sleep(50); }) { IsBackground = true };
+            try
+            {
+                OnOpen("FrmManualTrans", form => Get<Button>(form, "btnCancel").PerformClick());
+                Call(main, "btnVerification_Click", null, EventArgs.Empty);
+
+                polling.Start();
+                Set(main, "t", polling);
+                OnOpen("FrmManualTrans", form => Get<Button>(form, "btnCancel").PerformClick());
+                Call(main, "btnVerification_Click", null, EventArgs.Empty);
+                Assert.Equal((ThreadState)0, polling.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested));
+            }
+            finally
+            {
+                stop = true;
+                polling.Join(1000);
+                main.Dispose();
+            }
         }
 
         [Fact]

@@ -52,7 +52,8 @@ namespace SynAndDBTransfer.Common
                     DateTime datetimeview2 = Convert.ToDateTime(dateView + " " + dr.ItemArray[5].ToString());
                     if (datetimeview1 > datetimeview2)
                     {
-                        if (datetimenow.CompareTo(datetimeview1) >= 0 && datetimenow.CompareTo(datetimeview2) > 0)
+                        // A period across midnight: from its start to midnight, or from midnight to its end.
+                        if (datetimenow.CompareTo(datetimeview1) >= 0 || datetimenow.CompareTo(datetimeview2) < 0)
                         {
                             businessgroupid = dr.ItemArray[0].ToString();
                         }
@@ -355,9 +356,10 @@ namespace SynAndDBTransfer.Common
                     header.Business = strTable;
                     string url = Application.StartupPath + "\\TransferInformation\\TransferByDatetxt\\" + strTable + param1 + ".txt";
 
-                    FileStream fs = new FileStream(url, FileMode.Open);
+                    FileStream fs = null;
                     try
                     {
+                        fs = new FileStream(url, FileMode.Open);
                         FileBlock fileBlock = new FileBlock();
                         if (url == null || url == string.Empty)
                             return;
@@ -398,7 +400,8 @@ namespace SynAndDBTransfer.Common
                     }
                     finally
                     {
-                        fs.Close();
+                        if (fs != null)
+                            fs.Close();
                         transport.Close();
                     }
                 }
@@ -425,9 +428,10 @@ namespace SynAndDBTransfer.Common
         {
             Transport transport = new Transport();
             transport.Open();
-            FileStream fs = new FileStream(path, FileMode.Open);
+            FileStream fs = null;
             try
             {
+                fs = new FileStream(path, FileMode.Open);
                 FileBlock fileBlock = new FileBlock();
                 if (path == null || path == string.Empty)
                     return;
@@ -467,7 +471,8 @@ namespace SynAndDBTransfer.Common
             }
             finally
             {
-                fs.Close();
+                if (fs != null)
+                    fs.Close();
                 transport.Close();
             }
         }
@@ -796,8 +801,8 @@ namespace SynAndDBTransfer.Common
                     header.Date = date;
                     header.Business = strTable;
                     ds = GetDataSetData(ConnectionStr, strTable, tableArray, qs, orgid, branchid, date, Convert.ToDateTime(date).AddDays(1).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"), "Business");
-                    //业务日投影,不是子表
-                    if (ds.Tables[0].Rows.Count > 0)
+                    //业务日投影,不是子表；查询失败时没有表，跳过该表
+                    if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                     {
                         try
                         {
@@ -809,14 +814,21 @@ namespace SynAndDBTransfer.Common
                         {
                             LogMessageToFile(ex.Message);
                             continue;
-                        } 
+                        }
+                        finally
+                        {
+                            // Done with these rows: the call after the loop must not send them
+                            // again, nor under another table's name.
+                            synData = new SynData();
+                        }
                     }
                 }
 
                 try
                 {
                     header.Branchid = branchid;
-                    transport.synBigData(header, synData);
+                    if (synData.Values != null)
+                        transport.synBigData(header, synData);
                 }
                 catch (Exception ex)
                 {

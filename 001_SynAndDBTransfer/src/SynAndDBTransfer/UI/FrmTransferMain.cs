@@ -122,8 +122,8 @@ namespace SynAndDBTransfer.UI
         Dictionary<string, string> dictionaryOld = new Dictionary<string, string>();
 
         /// <summary>
-        /// Ids of new or changed rows and of deleted rows, filled by ComparedataAndGetData across
-        /// all tables. Cleared only after a successful upload.
+        /// Ids of new or changed rows and of deleted rows, filled by ComparedataAndGetData for the
+        /// table in hand. Cleared when the next table starts, or after a successful upload.
         /// </summary>
         List<string> listIdNew = new List<string>();
         List<string> listIdDelete = new List<string>();
@@ -154,12 +154,17 @@ namespace SynAndDBTransfer.UI
         List<string> valueListRow = new List<string>();
         //首次转移的线程
         Thread FirstMain = null;
+        /// <summary>
+        /// Tables whose first upload failed: they are not marked done, so a restart sends them again.
+        /// </summary>
+        List<string> failedTables = new List<string>();
         //心跳线程
         Thread heartThread = null;
         /// <summary>
-        /// Time of the last heartbeat, in "yyyy-MM-dd HH:mm:ss" format. heartTransfer parses it.
+        /// Time of the last heartbeat, in "yyyy-MM-dd HH:mm:ss" format. heartTransfer parses it;
+        /// until a heartbeat goes through it is the earliest time, so one is due at once.
         /// </summary>
-        string heatTime = "";
+        string heatTime = DateTime.MinValue.ToString("yyyy-MM-dd HH:mm:ss");
         /// <summary>
         /// 轮询启用
         /// </summary>  
@@ -221,6 +226,7 @@ namespace SynAndDBTransfer.UI
                 }
 
                 this.Dispose();
+                return;
             }
             #endregion
             Connectionstr = CommonMethods.ConnectionStr;
@@ -247,6 +253,7 @@ namespace SynAndDBTransfer.UI
                             commonMethod.TransfertxtAuto(header, Application.StartupPath + "\\log.txt", orgid + brandid + "log.txt");
                         }
                         ct = 1;
+                        Thread.Sleep(1000);
                     }
                     finally
                     {
@@ -413,15 +420,16 @@ namespace SynAndDBTransfer.UI
         {
             DataSet dsFirst = new DataSet();//原始数据-更新
             DataSet dsFirstCount = new DataSet();//原始数据
-            transport.Open();
-            isTransferopen = true;
             try
             {
+                transport.Open();
+                isTransferopen = true;
                 serverTime = transport.CloudServertime();
             }
             catch (Exception ex)
             {
-                // If the server time cannot be fetched, the local date is used in its place.
+                // If the server cannot be reached or its time fetched, the local date is used in
+                // its place.
                 serverTime = DateTime.Now.Date.ToString("yyyy-MM-dd");
             }
 
@@ -504,6 +512,7 @@ namespace SynAndDBTransfer.UI
                         }
                         catch (Exception ex)
                         {
+                            failedTables.Add(item);
                         }
                         finally
                         {
@@ -516,8 +525,8 @@ namespace SynAndDBTransfer.UI
                         commonMethod.LogMessageToFile(item + ":" + ex.Message);
                     }
                     // Marks a table done after its last day of the month, or after its single
-                    // club-card pass.
-                    if ((date == last.ToString("yyyy-MM-dd")) || (item == "crm_clubcards"))//表全部转移完，或首次启用最后一天
+                    // club-card pass, unless one of its days failed.
+                    if (((date == last.ToString("yyyy-MM-dd")) || (item == "crm_clubcards")) && !failedTables.Contains(item))//表全部转移完，或首次启用最后一天
                     {
                         commonMethod.WriteIni(URL + "\\TransferBusiness.ini", item + "TransportDate", "Value", serverTime);
                     }
@@ -583,7 +592,10 @@ namespace SynAndDBTransfer.UI
                 }
             }
 
-            CommonMethods.TransportDate = serverTime;
+            // The first upload counts as finished only when every table went up; otherwise the next
+            // start runs it again for the tables not marked done.
+            if (failedTables.Count == 0)
+                CommonMethods.TransportDate = serverTime;
 
             _isSuccess = true;
             // myHandle is assigned by ShowProgressBar on the UI thread. This call relies on that
@@ -713,6 +725,9 @@ namespace SynAndDBTransfer.UI
                 catch (Exception ex)
                 {
                     commonMethod.LogMessageToFile(businessName + "首次上传，" + ex.Message);
+                    // Rows that did not go up are neither recorded in the history nor marked done.
+                    failedTables.Add(businessName);
+                    return;
                 }
                 // Baseline hash files are written only on today's Business pass, or for Base
                 // tables. Earlier days upload data but leave no history.
@@ -795,6 +810,10 @@ namespace SynAndDBTransfer.UI
                     header.Business = item;
                     //用来初始化transport里面的对象
                     header.Branchid = brandid;
+                    // Nothing queued for an earlier table goes up under this one's name.
+                    listIdNew.Clear();
+                    listIdDelete.Clear();
+                    valueList.Clear();
                     qs = CloudMap.BaseQueryStr[item];//获取查询的SQL
                     string[] itemArr = { CloudMap.BaseItemEx[item].TableName };
                     if (item == "cp_branch")
@@ -856,6 +875,8 @@ namespace SynAndDBTransfer.UI
                         {
                             // Base tables send changed rows before deletions. The polling path for
                             // business tables sends deletions first.
+                            returnnew = 0;
+                            returndelete = 0;
                             if (synData.Values.Count > 0)//如果不为空，把增加或修改的数据不上广州。
                             {
                                 returnnew = transport.synCuData(header, synData);
@@ -864,7 +885,7 @@ namespace SynAndDBTransfer.UI
                             {
                                 returndelete = transport.synDData(header, listIdDelete);
                             }
-                            if (returnnew == 1 || returndelete == 1)
+                            if ((returnnew == 1 || returndelete == 1) && (synData.Values.Count == 0 || returnnew == 1) && (listIdDelete.Count == 0 || returndelete == 1))
                             {
                                 listIdNew.Clear();
                                 listIdDelete.Clear();
@@ -916,7 +937,7 @@ namespace SynAndDBTransfer.UI
                 transport.Close();
                 isTransferopen = false;
             }
-            catch (TApplicationException x)
+            catch (Exception x)
             {
                 Console.WriteLine(x.StackTrace);
             }
@@ -943,6 +964,11 @@ namespace SynAndDBTransfer.UI
                     //用来初始化transport里面的对象
                     header.Business = item;
                     header.Branchid = brandid;
+                    // Nothing queued for an earlier table goes up under this one's name; what a
+                    // failed upload left is found again on the next pass, as its history stays.
+                    listIdNew.Clear();
+                    listIdDelete.Clear();
+                    valueList.Clear();
                     qs = CloudMap.QueryStr[item];//获取查询的SQL
                     string[] itemArr = { CloudMap.ItemEx[item].TableName };
 
@@ -983,9 +1009,9 @@ namespace SynAndDBTransfer.UI
                         serverTime = DateTime.Now.Date.ToString("yyyy-MM-dd");
                     }
 
-                    // The ini holds either a date or a full timestamp, and both parse here. A null
-                    // value from businessTransferDate becomes DateTime.MinValue.
-                    TransferDate = Convert.ToDateTime(commonMethod.businessTransferDate(item)).ToString("yyyy-MM-dd");
+                    // The ini holds either a date or a full timestamp, and both parse here. A table
+                    // with no recorded date is taken from the server date on.
+                    TransferDate = Convert.ToDateTime(commonMethod.businessTransferDate(item) ?? serverTime).ToString("yyyy-MM-dd");
 
                     //处理意向订单
                     if (item != "meal_diningtable_status")
@@ -1081,11 +1107,9 @@ namespace SynAndDBTransfer.UI
                                 }
                                 catch (Exception ex)
                                 {
+                                    // The failed day is logged and the next day follows, so every
+                                    // skipped day is tried once.
                                     commonMethod.LogMessageToFile(item + "轮询上传数据," + ex.Message);
-                                    // continue skips the date advance below, so the next iteration
-                                    // queries the same day again, while j still counts toward
-                                    // difday.
-                                    continue;
                                 }
                                 TransferDate = Convert.ToDateTime(TransferDate).AddDays(1).ToString("yyyy-MM-dd");
                             }
@@ -1144,10 +1168,11 @@ namespace SynAndDBTransfer.UI
                             }
 
                             #region 如果转移成功
-                            // Either call returning 1 counts as success. Only then are the history
-                            // files rewritten, the queues cleared and the ini date advanced. With
-                            // nothing to send, or on failure, all of these stay as they were.
-                            if (returnnew == 1 || returndelete == 1)
+                            // Success is every call that had something to send returning 1. Only
+                            // then are the history files rewritten, the queues cleared and the ini
+                            // date advanced. With nothing to send, or on failure, all of these stay
+                            // as they were.
+                            if ((returnnew == 1 || returndelete == 1) && (synData.Values.Count == 0 || returnnew == 1) && (listIdDelete.Count == 0 || returndelete == 1))
                             {
                                 ///把对比后实际更新的数据，重新保存在txt文件中,写完后清空dic吧。如果重新转移数据多次。dic文件会越来越大，这里需要做优化处理。
                                 if (File.Exists(URL + "\\TransferInformation\\TransferHistorytxt\\" + item + "Yes.txt"))
@@ -1242,7 +1267,7 @@ namespace SynAndDBTransfer.UI
                             {
                                 returndelete = transport.synDData(header, listIdDelete);
                             }
-                            if (returnnew == 1 || returndelete == 1)
+                            if ((returnnew == 1 || returndelete == 1) && (synData.Values.Count == 0 || returnnew == 1) && (listIdDelete.Count == 0 || returndelete == 1))
                             {
                                 ///把对比后实际更新的数据，重新保存在txt文件中,写完后清空dic把。如果重新转移数据多次。dic文件会越来越大，这里需要做优化处理。
                                 if (File.Exists(URL + "\\TransferInformation\\TransferHistorytxt\\" + item + ".txt"))
@@ -1279,10 +1304,10 @@ namespace SynAndDBTransfer.UI
                 isTransferopen = false;
                 #endregion
             }
-            catch (TApplicationException x)
+            catch (Exception x)
             {
-                // Thrift application errors end the whole pass. The finally block closes the
-                // connection.
+                // Any error that no table handles, such as a cloud that cannot be reached, ends
+                // the whole pass. The finally block closes the connection.
                 commonMethod.LogMessageToFile(x.StackTrace);//调用此管道服务状态不是预期状态。则在其他位置。
             }
             finally
@@ -1373,9 +1398,9 @@ namespace SynAndDBTransfer.UI
                         dictionaryOld.Remove(item);
                     }//获取删除的主键ID，
                 }
-                // Only keyList is reset here. valueList, listIdNew and listIdDelete are shared by
-                // every table and call, and are cleared only after an upload reports success, so
-                // rows from an unsuccessful pass stay queued for the next one.
+                // Only keyList is reset here. valueList, listIdNew and listIdDelete gather both
+                // calls of a table (yesterday's and today's rows); they are cleared when the next
+                // table starts, or after an upload reports success.
                 keyList.Clear();
                 foreach (DataRow dr in dsCompare.Tables[0].Rows)
                 {
@@ -1462,7 +1487,10 @@ namespace SynAndDBTransfer.UI
             }
             catch (Exception ex)
             {
+                // A query that failed left no table: the caller skips this table rather than
+                // comparing nothing with the history and sending every row as deleted.
                 commonMethod.LogMessageToFile(businessName + "加密数据:" + ex.Message);
+                throw;
             }
         }
         /// <summary>
@@ -1515,10 +1543,11 @@ namespace SynAndDBTransfer.UI
         private void btnVerification_Click(object sender, EventArgs e)
         {
             FrmManualTrans ver = new FrmManualTrans();
-            // Polling stays suspended unless the manual transfer dialog returns OK.
-            t.Suspend();
+            // Polling, once started, is suspended while the manual transfer dialog is open.
+            if (t != null)
+                t.Suspend();
             ver.ShowDialog();
-            if (ver.DialogResult == DialogResult.OK)
+            if (t != null)
             {
                 t.Resume();
             }
@@ -1540,6 +1569,8 @@ namespace SynAndDBTransfer.UI
         /// </summary>
         private void heartTransfer()
         {
+            // A connection of its own: the polling thread opens and closes the shared one.
+            Transport transport = new Transport();
             while (true)
             {
                 // Sends a heartbeat once 300000 ms, which is 5 minutes, have passed since the last
@@ -1550,11 +1581,7 @@ namespace SynAndDBTransfer.UI
                 {
                     try
                     {
-                        if (isTransferopen == false)
-                        {
-                            transport.Open();
-                            isTransferopen = true;
-                        }
+                        transport.Open();
                         transport.heartBeat(brandid, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                         // heatTime moves forward only after a heartbeat succeeds.
                         heatTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
@@ -1562,7 +1589,8 @@ namespace SynAndDBTransfer.UI
                     }
                     catch (Exception ex)
                     {
-
+                        // Tried again after the same 5 s wait as below.
+                        Thread.Sleep(5000);
                     }
                 }
                 else
