@@ -216,6 +216,10 @@ namespace AuToUpdate
                 {
                     LogMessageToFile("更新文件下载失败！" + ex.Message.ToString() + "错误");
                 }
+                finally
+                {
+                    mRes.Close();
+                }
             }
         }
 

@@ -96,7 +96,9 @@ namespace SynAndDBTransfer.UpdateAuto
                     Directory.Delete(tempUpdatePath, true);
                 }
                 catch (Exception ex)
-                { }
+                {
+                    commonMethod.AutoLogMessageToFile("AuToUpdate:" + ex.Message);
+                }
             }
         }
 
@@ -111,6 +113,12 @@ namespace SynAndDBTransfer.UpdateAuto
             {
                 //获取文件名称
                 string fileStrName = AutoUpdateFiles[i].ToString();
+                // A name from the server list must stay inside the temp update folder.
+                if (!Path.GetFullPath(tempUpdatePath + fileStrName).StartsWith(Path.GetFullPath(tempUpdatePath), StringComparison.OrdinalIgnoreCase))
+                {
+                    commonMethod.AutoLogMessageToFile("更新文件路径无效：" + fileStrName);
+                    continue;
+                }
                 //获得欲下载文件的完整URL及文件名
                 string url = "http://" + updateUrl + "/" + AutoUpdateFiles[i].ToString();
                 long length = 0;//初始长度
@@ -155,6 +163,10 @@ namespace SynAndDBTransfer.UpdateAuto
                 catch (WebException ex)
                 {
                     MessageBox.Show("更新文件下载失败！" + ex.Message.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                finally
+                {
+                    res.Close();
                 }
             }
 
