@@ -148,10 +148,13 @@ namespace Tests
             Bill(1, "A1", Day(-2) + " 12:00:00");
             Bill(2, "A2", Day(-1) + " 12:00:00");
             Bill(3, "A3", Day(0) + " 12:00:00");
+            common.WriteIni(Bin + "\\TransferBusiness.ini", "crm_clubcardsTransportDate", "Value", Day(-1));
+            Sql("INSERT INTO dbo.ClubCard VALUES (1, 'C1', 'Li', 100, @p0)", Day(-1) + " 09:00:00");
             FrmTransferMain main = OpenMain();
             try
             {
                 Call(main, "RealTimeTransferDate");
+                Assert.Equal(new[] { "C1" }, Sent(Calls("synBigData", "crm_clubcards").Single()));
                 var resent = Calls("synBigData", "meal_bill").SelectMany(Sent).ToList();
                 Assert.Contains("A1", resent);
                 Assert.Contains("A2", resent);

@@ -1168,11 +1168,11 @@ namespace SynAndDBTransfer.UI
                             }
 
                             #region 如果转移成功
-                            // Success is every call that had something to send returning 1. Only
-                            // then are the history files rewritten, the queues cleared and the ini
-                            // date advanced. With nothing to send, or on failure, all of these stay
-                            // as they were.
-                            if ((returnnew == 1 || returndelete == 1) && (synData.Values.Count == 0 || returnnew == 1) && (listIdDelete.Count == 0 || returndelete == 1))
+                            // Success is every call that had something to send returning 1, or a
+                            // rollover whose skipped days were sent. Only then are the history files
+                            // rewritten, the queues cleared and the ini date advanced. With nothing
+                            // to send on the same day, or on failure, all of these stay as they were.
+                            if ((returnnew == 1 || returndelete == 1 || Convert.ToDateTime(commonMethod.businessTransferDate(item)) < Convert.ToDateTime(serverTime)) && (synData.Values.Count == 0 || returnnew == 1) && (listIdDelete.Count == 0 || returndelete == 1))
                             {
                                 ///把对比后实际更新的数据，重新保存在txt文件中,写完后清空dic吧。如果重新转移数据多次。dic文件会越来越大，这里需要做优化处理。
                                 if (File.Exists(URL + "\\TransferInformation\\TransferHistorytxt\\" + item + "Yes.txt"))
