@@ -784,7 +784,8 @@ namespace SynAndDBTransfer.Common
         {
             Transport transport = new Transport();
             transport.Open();
-            
+            // synData is shared with the polling's rollover: start this day with none of its rows.
+            synData = new SynData();
                 DataSet ds = new DataSet();
                 foreach (string strTable in CloudMap.QueryStr.Keys)
                 {
