@@ -304,7 +304,7 @@ namespace Tests
             try
             {
                 Assert.Single(Calls("heartBeat"));
-                Set(main, "heatTime", DateTime.Now.AddMinutes(-5).ToString("yyyy-MM-dd HH:mm:ss"));
+                Set(main, "heartTime", DateTime.Now.AddMinutes(-5).ToString("yyyy-MM-dd HH:mm:ss"));
                 Assert.True(Pump(() => Calls("heartBeat").Count == 2, 15));
                 Assert.Equal("B1", Calls("heartBeat")[1]["branchid"]);
             }

@@ -73,7 +73,7 @@ namespace Tests
                 Assert.Single(messages);
                 Assert.Equal("O9", common.GetVerifitionCode("CloudOrgId", CommonMethods.ConnectionStr).Tables[0].Rows[0][0]);
                 Assert.Equal("B9", common.GetVerifitionCode("CloudBranchId", CommonMethods.ConnectionStr).Tables[0].Rows[0][0]);
-                Assert.Equal("B9", Get<string>(main, "brandid"));
+                Assert.Equal("B9", Get<string>(main, "branchid"));
             }
             finally
             {
@@ -151,7 +151,7 @@ namespace Tests
                 Call(main, "btnVerification_Click", null, EventArgs.Empty);
 
                 polling.Start();
-                Set(main, "t", polling);
+                Set(main, "pollingThread", polling);
                 OnOpen("FrmManualTrans", form => Get<Button>(form, "btnCancel").PerformClick());
                 Call(main, "btnVerification_Click", null, EventArgs.Empty);
                 Assert.Equal((ThreadState)0, polling.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested));

@@ -226,7 +226,7 @@ namespace Tests
             Thread first = Get<Thread>(main, "FirstMain");
             if (first != null)
                 Pump(() => !first.IsAlive && !Get<FrmProgressBar>(main, "progressForm").Visible);
-            foreach (string name in new[] { "FirstMain", "t", "heartThread" })
+            foreach (string name in new[] { "FirstMain", "pollingThread", "heartThread" })
             {
                 Thread thread = Get<Thread>(main, name);
                 if (thread != null && thread.IsAlive)

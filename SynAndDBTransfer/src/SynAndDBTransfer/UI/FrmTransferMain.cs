@@ -129,10 +129,10 @@ namespace SynAndDBTransfer.UI
         List<string> listIdDelete = new List<string>();
 
         Dictionary<string, string> dictionaryNew = new Dictionary<string, string>();
-        Dictionary<string, string> dictioanaryDelete = new Dictionary<string, string>();
+        Dictionary<string, string> dictionaryDelete = new Dictionary<string, string>();
 
         string orgid = "";
-        string brandid = "";
+        string branchid = "";
         string data = "";
         string Id = "";
         string md5Data = "";
@@ -164,11 +164,11 @@ namespace SynAndDBTransfer.UI
         /// Time of the last heartbeat, in "yyyy-MM-dd HH:mm:ss" format. heartTransfer parses it;
         /// until a heartbeat goes through it is the earliest time, so one is due at once.
         /// </summary>
-        string heatTime = DateTime.MinValue.ToString("yyyy-MM-dd HH:mm:ss");
+        string heartTime = DateTime.MinValue.ToString("yyyy-MM-dd HH:mm:ss");
         /// <summary>
         /// 轮询启用
         /// </summary>  
-        Thread t = null;
+        Thread pollingThread = null;
         /// <summary>
         /// Results of synCuData and synDData. The code treats 1 as success.
         /// </summary>
@@ -236,7 +236,7 @@ namespace SynAndDBTransfer.UI
                 int ct = 0;
                 // The load handler waits here until the local database can be opened. Only the
                 // first failure is logged, and only then is the log uploaded, under the name orgid
-                // + brandid + "log.txt".
+                // + branchid + "log.txt".
                 while (connect == 0)
                 {
                     try
@@ -250,7 +250,7 @@ namespace SynAndDBTransfer.UI
                         if (ct == 0)
                         {
                             commonMethod.LogMessageToFile(ex.Message);
-                            commonMethod.TransfertxtAuto(header, Application.StartupPath + "\\log.txt", orgid + brandid + "log.txt");
+                            commonMethod.TransfertxtAuto(header, Application.StartupPath + "\\log.txt", orgid + branchid + "log.txt");
                         }
                         ct = 1;
                         Thread.Sleep(1000);
@@ -262,10 +262,9 @@ namespace SynAndDBTransfer.UI
                 }
             }
             FirstTransEvent += PollingData;
-            #region 判断是否首次启用 该版本以orgid,brandid判断是否首次启用
+            #region 判断是否首次启用 该版本以orgid,branchid判断是否首次启用
             // No CloudBranchId row means the branch was never verified, so verification runs
             // first.
-            int num = commonMethod.GetVerifitionCode("CloudBranchId", Connectionstr).Tables[0].Rows.Count;
             if (commonMethod.GetVerifitionCode("CloudBranchId", Connectionstr).Tables[0].Rows.Count < 1)
             {
                 VerifyBranchFirst();
@@ -275,15 +274,15 @@ namespace SynAndDBTransfer.UI
                 try
                 {
                     orgid = commonMethod.GetVerifitionCode("CloudOrgId", Connectionstr).Tables[0].Rows[0][0].ToString();
-                    brandid = commonMethod.GetVerifitionCode("CloudBranchId", Connectionstr).Tables[0].Rows[0][0].ToString();
+                    branchid = commonMethod.GetVerifitionCode("CloudBranchId", Connectionstr).Tables[0].Rows[0][0].ToString();
                     if (isTransferopen == false)
                     {
                         transport.Open();
                         isTransferopen = true;
                     }
                     //发送心跳
-                    heatTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                    transport.heartBeat(brandid, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                    heartTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    transport.heartBeat(branchid, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                     transport.Close();
                 }
                 catch (Exception ex)
@@ -330,7 +329,7 @@ namespace SynAndDBTransfer.UI
                     if (CommonMethods.TransportDate == null)
                     {
                         orgid = commonMethod.GetVerifitionCode("CloudOrgId", Connectionstr).Tables[0].Rows[0][0].ToString();
-                        brandid = commonMethod.GetVerifitionCode("CloudBranchId", Connectionstr).Tables[0].Rows[0][0].ToString();
+                        branchid = commonMethod.GetVerifitionCode("CloudBranchId", Connectionstr).Tables[0].Rows[0][0].ToString();
                         //发送心跳
                         try
                         {
@@ -339,8 +338,8 @@ namespace SynAndDBTransfer.UI
                                 transport.Open();
                                 isTransferopen = true;
                             }
-                            heatTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                            transport.heartBeat(brandid, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                            heartTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                            transport.heartBeat(branchid, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                             transport.Close();
                         }
                         catch (Exception ex)
@@ -383,12 +382,12 @@ namespace SynAndDBTransfer.UI
             {
                 // A new polling thread is created on every call. It starts only while isStop is
                 // true.
-                t = new Thread(new ThreadStart(SynMethod));//多线程开始轮询转移数据
-                t.IsBackground = true;
+                pollingThread = new Thread(new ThreadStart(SynMethod));//多线程开始轮询转移数据
+                pollingThread.IsBackground = true;
                 /**********20150305 解决本地传输loginfo输入过多的情况********/
                 if (isStop)
                 {
-                    t.Start();
+                    pollingThread.Start();
                 }
                 /********end*********/
 
@@ -435,7 +434,7 @@ namespace SynAndDBTransfer.UI
 
             transport.Close();
             isTransferopen = false;
-            header.Branchid = brandid;
+            header.Branchid = branchid;
             #region 得到服务器时间
             // Cuts the value down to a date only, for example "2100-01-01 00:00:00" becomes
             // "2100-01-01".
@@ -488,19 +487,19 @@ namespace SynAndDBTransfer.UI
                     {
                         if (item == "crm_clubcards")
                         {
-                            dsFirstCount = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, "1970-01-01 00:00:00", "2100-01-01 00:00:00", "Business");
+                            dsFirstCount = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, "1970-01-01 00:00:00", "2100-01-01 00:00:00", "Business");
                         }
                         else
                         {
-                            dsFirstCount = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, date, Convert.ToDateTime(date).AddDays(1).ToString("yyyy-MM-dd"), "Business");
+                            dsFirstCount = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, date, Convert.ToDateTime(date).AddDays(1).ToString("yyyy-MM-dd"), "Business");
                         }
                         if (date == DateTime.Now.ToString("yyyy-MM-dd"))
                         {
                             // For server date D, this covers D-1 00:00:00 through D-1 23:59:59.
                             // dsYes and dsTod are only refreshed on today's pass. Other days pass
                             // along whatever they held before.
-                            dsYes = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, Convert.ToDateTime(serverTime).AddDays(-1).ToString("yyyy-MM-dd"), Convert.ToDateTime(serverTime).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"), "Business");
-                            dsTod = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, serverTime, "2100-01-01 00:00:00", "Business");
+                            dsYes = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, Convert.ToDateTime(serverTime).AddDays(-1).ToString("yyyy-MM-dd"), Convert.ToDateTime(serverTime).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"), "Business");
+                            dsTod = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, serverTime, "2100-01-01 00:00:00", "Business");
                         }
                         #region 上传意向订单当日数据
                         try
@@ -575,7 +574,7 @@ namespace SynAndDBTransfer.UI
                     try
                     {
                         // Base tables are read in full, with the range 1970-01-01 to 2100-01-01.
-                        dsFirstCount = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, "1970-01-01 00:00:00", "2100-01-01 00:00:00", "Base");
+                        dsFirstCount = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, "1970-01-01 00:00:00", "2100-01-01 00:00:00", "Base");
                         // Base tables are sent as one batch dated the last day of the month. This
                         // passes the date check above, so Base.txt is written and the table is
                         // marked done.
@@ -643,7 +642,7 @@ namespace SynAndDBTransfer.UI
                         colValue = string.Empty;
                         if (cl.ColumnName != "PrimayId")
                         {
-                            if (cl.DataType == typeof(DateTime) || cl.DataType == typeof(DateTime))
+                            if (cl.DataType == typeof(DateTime))
                             {
                                 colValue = commonMethod.TransforDateforInt(dr1[cl.ColumnName].ToString());
                             }
@@ -809,7 +808,7 @@ namespace SynAndDBTransfer.UI
                 {
                     header.Business = item;
                     //用来初始化transport里面的对象
-                    header.Branchid = brandid;
+                    header.Branchid = branchid;
                     // Nothing queued for an earlier table goes up under this one's name.
                     listIdNew.Clear();
                     listIdDelete.Clear();
@@ -856,7 +855,7 @@ namespace SynAndDBTransfer.UI
                         try
                         {
                             // Base tables are queried with empty range bounds.
-                            ds = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, "", "", "Base");
+                            ds = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, "", "", "Base");
                         }
                         catch (Exception ex)
                         { commonMethod.LogMessageToFile(item + ":" + ex.Message); }
@@ -921,7 +920,7 @@ namespace SynAndDBTransfer.UI
                     #region 上传日志
                     try
                     {
-                        commonMethod.TransfertxtAuto(header, Application.StartupPath + "\\log.txt", Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd") + "&" + brandid + "log.txt");
+                        commonMethod.TransfertxtAuto(header, Application.StartupPath + "\\log.txt", DateTime.Now.ToString("yyyy-MM-dd") + "&" + branchid + "log.txt");
                         if (File.Exists(Application.StartupPath + "\\log.txt"))
                         {
                             var fs2 = new FileStream(Application.StartupPath + "\\log.txt", FileMode.Create);
@@ -963,7 +962,7 @@ namespace SynAndDBTransfer.UI
                     isTransferopen = true;
                     //用来初始化transport里面的对象
                     header.Business = item;
-                    header.Branchid = brandid;
+                    header.Branchid = branchid;
                     // Nothing queued for an earlier table goes up under this one's name; what a
                     // failed upload left is found again on the next pass, as its history stays.
                     listIdNew.Clear();
@@ -977,7 +976,7 @@ namespace SynAndDBTransfer.UI
                     {
                         // If this call throws, businessDateList keeps the dates from the previous
                         // pass.
-                        businessDateList = transport.getbusinessDateByBranch(brandid);  //业务日
+                        businessDateList = transport.getbusinessDateByBranch(branchid);  //业务日
                     }
                     catch (Exception ex)
                     {
@@ -990,7 +989,7 @@ namespace SynAndDBTransfer.UI
                             {
                                 try
                                 {
-                                    commonMethod.transferDatebydate(header, orgid, brandid, businessDateList[i]);
+                                    commonMethod.transferDatebydate(header, orgid, branchid, businessDateList[i]);
                                 }
                                 catch (Exception ex)
                                 {
@@ -1030,7 +1029,7 @@ namespace SynAndDBTransfer.UI
                         dsYes.Tables.Clear();
                         // The intended-order window is the day before the last recorded transfer
                         // date, not the day before the server date.
-                        dsYes = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, Convert.ToDateTime(TransferDate).AddDays(-1).ToString("yyyy-MM-dd"), Convert.ToDateTime(TransferDate).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"), "Business");
+                        dsYes = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, Convert.ToDateTime(TransferDate).AddDays(-1).ToString("yyyy-MM-dd"), Convert.ToDateTime(TransferDate).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"), "Business");
                         listYes.Clear();
                         listIdYes.Clear();
                         dictionaryYes.Clear();
@@ -1059,7 +1058,7 @@ namespace SynAndDBTransfer.UI
                             dsYes.Tables.Clear();
                             dictionaryOldYes.Clear();
                             //获取初始时间和最后结束时间的昨天
-                            dsYes = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, Convert.ToDateTime(serverTime).AddDays(-1).ToString("yyyy-MM-dd"), Convert.ToDateTime(serverTime).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"), "Business");
+                            dsYes = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, Convert.ToDateTime(serverTime).AddDays(-1).ToString("yyyy-MM-dd"), Convert.ToDateTime(serverTime).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"), "Business");
                             listOldYes.Clear();
                             listOldIdYes.Clear();
                             dictionaryOldYes.Clear();//清除以前的历史数据
@@ -1072,7 +1071,7 @@ namespace SynAndDBTransfer.UI
                             #region 读取计算当日订单转移跨日数据
                             dsTod.Tables.Clear();
                             dictionaryOldTod.Clear();
-                            dsTod = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, serverTime, "2100-01-01 00:00:00", "Business");
+                            dsTod = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, serverTime, "2100-01-01 00:00:00", "Business");
                             listOldTod.Clear();
                             ListOldIdTod.Clear();
                             dictionaryOldTod.Clear();//清除以前的历史数据
@@ -1096,7 +1095,7 @@ namespace SynAndDBTransfer.UI
                                 ds.Tables.Clear();
                                 // One whole day per query, from 00:00:00 to 23:59:59 of
                                 // TransferDate.
-                                ds = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, Convert.ToDateTime(TransferDate).ToString("yyyy-MM-dd"), Convert.ToDateTime(TransferDate).AddDays(1).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"), "Business");//获取当天的数据
+                                ds = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, Convert.ToDateTime(TransferDate).ToString("yyyy-MM-dd"), Convert.ToDateTime(TransferDate).AddDays(1).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss"), "Business");//获取当天的数据
                                 try
                                 {
                                     if (ds.Tables[0].Rows.Count > 0)
@@ -1131,7 +1130,7 @@ namespace SynAndDBTransfer.UI
                         dsTod.Tables.Clear();
                         // Today's orders are everything from the server date onward. The upper
                         // bound 2100-01-01 only stands in as "no limit".
-                        dsTod = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, serverTime, "2100-01-01 00:00:00", "Business");
+                        dsTod = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, serverTime, "2100-01-01 00:00:00", "Business");
                         listTod.Clear();
                         ListIdTod.Clear();
                         dictionaryTod.Clear();
@@ -1231,7 +1230,7 @@ namespace SynAndDBTransfer.UI
                         try
                         {
                             //转移开始，最后一个表里面的时间到需要转移的时候。
-                            ds = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, brandid, serverTime, bizHour, "Business");
+                            ds = commonMethod.GetDataSetData(Connectionstr, item, itemArr, qs, orgid, branchid, serverTime, bizHour, "Business");
                         }
                         catch (Exception ex)
                         {
@@ -1542,14 +1541,14 @@ namespace SynAndDBTransfer.UI
         /// <param name="e"></param>
         private void btnVerification_Click(object sender, EventArgs e)
         {
-            FrmManualTrans ver = new FrmManualTrans();
+            FrmManualTrans manualFrm = new FrmManualTrans();
             // Polling, once started, is suspended while the manual transfer dialog is open.
-            if (t != null)
-                t.Suspend();
-            ver.ShowDialog();
-            if (t != null)
+            if (pollingThread != null)
+                pollingThread.Suspend();
+            manualFrm.ShowDialog();
+            if (pollingThread != null)
             {
-                t.Resume();
+                pollingThread.Resume();
             }
         }
 
@@ -1557,7 +1556,7 @@ namespace SynAndDBTransfer.UI
         {
             try
             {
-                transport.heartBeat(brandid, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                transport.heartBeat(branchid, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             }
             catch (Exception x)
             {
@@ -1574,17 +1573,16 @@ namespace SynAndDBTransfer.UI
             while (true)
             {
                 // Sends a heartbeat once 300000 ms, which is 5 minutes, have passed since the last
-                // one. Otherwise it sleeps 5 s. heatTime must already hold a parsable time when
+                // one. Otherwise it sleeps 5 s. heartTime must already hold a parsable time when
                 // this thread starts.
-                string a = (DateTime.Now - Convert.ToDateTime(heatTime)).TotalMilliseconds.ToString();
-                if (Decimal.Parse(a) >= 300000)
+                if ((DateTime.Now - Convert.ToDateTime(heartTime)).TotalMilliseconds >= 300000)
                 {
                     try
                     {
                         transport.Open();
-                        transport.heartBeat(brandid, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
-                        // heatTime moves forward only after a heartbeat succeeds.
-                        heatTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                        transport.heartBeat(branchid, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                        // heartTime moves forward only after a heartbeat succeeds.
+                        heartTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                         transport.Close();
                     }
                     catch (Exception ex)
