@@ -32,7 +32,7 @@ namespace AuToUpdate
         {
             Thread.Sleep(8000);
             string filePath = Application.StartupPath + "\\UpdateList.xml";
-            string XMlPath = string.Empty;
+            string serverXmlPath = string.Empty;
             try
             {
                 updaterXmlFiles = new XmlFiles(filePath);
@@ -54,20 +54,20 @@ namespace AuToUpdate
             {
                 return;
             }
-            Hashtable buziPathList = new Hashtable();
-            XMlPath = tempUpdatePath + "\\UpdateList.xml";
-            if (!File.Exists(XMlPath))
+            Hashtable updateFileList = new Hashtable();
+            serverXmlPath = tempUpdatePath + "\\UpdateList.xml";
+            if (!File.Exists(serverXmlPath))
             {
             }
             else
             {
-                availableUpdate = appUpdater.CheckForUpdate(XMlPath, filePath, out buziPathList);
+                availableUpdate = appUpdater.CheckForUpdate(serverXmlPath, filePath, out updateFileList);
                 if (availableUpdate > 0)
                 {
-                    for (int i = 0; i < buziPathList.Count; i++)
+                    for (int i = 0; i < updateFileList.Count; i++)
                     {
-                        string[] file = (string[])buziPathList[i];
-                        AutoUpdateFiles.Add(file[0].ToString());
+                        string[] file = (string[])updateFileList[i];
+                        AutoUpdateFiles.Add(file[0]);
                     }
                     try
                     {
@@ -166,16 +166,15 @@ namespace AuToUpdate
                 }
             }
 
-            WebClient webClient = new WebClient();
             for (int i = 0; i < AutoUpdateFiles.Count; i++)
             {
-                string writeXmlPath = AutoUpdateFiles[i].ToString();
+                string writeXmlPath = AutoUpdateFiles[i];
                 if (!IsInsideFolder(tempUpdatePath, tempUpdatePath + writeXmlPath))
                 {
                     LogMessageToFile("更新文件路径无效：" + writeXmlPath);
                     continue;
                 }
-                string netPath = "http://" + updateUrl + "/" + AutoUpdateFiles[i].ToString();
+                string netPath = "http://" + updateUrl + "/" + AutoUpdateFiles[i];
                 long mFileLength = 0;
 
                 WebRequest mNet = WebRequest.Create(netPath);
@@ -184,7 +183,6 @@ namespace AuToUpdate
                 try
                 {
                     Stream mResponseStream = mRes.GetResponseStream();
-                    StreamReader sr = new StreamReader(mResponseStream);
                     byte[] mBuffer = new byte[mFileLength]; //新建字节数组
                     int mLeft = mBuffer.Length;
                     int mTotalCur = 0;
@@ -196,9 +194,6 @@ namespace AuToUpdate
                         if (x == 0) break;
                         mTotalCur += x;
                         mLeft -= x;
-                        float a = mTotalCur / 1024.0f; //已经下载的字节数
-                        float b = (mBuffer.Length) / 1024.0f;
-                        int schedule = Convert.ToInt32((a / b) * 100); //已经下载的数据占总数据的百分比
                     }
                     //创建文件存放目录
                     string mWriteTempPath = tempUpdatePath + writeXmlPath;
@@ -208,13 +203,12 @@ namespace AuToUpdate
                     FileStream(mWriteTempPath, FileMode.Create, FileAccess.Write);
                     mFileStream.Write(mBuffer, 0, mBuffer.Length);
                     mResponseStream.Close();
-                    sr.Close();
                     mFileStream.Close();
                
                 }
                 catch (WebException ex)
                 {
-                    LogMessageToFile("更新文件下载失败！" + ex.Message.ToString() + "错误");
+                    LogMessageToFile("更新文件下载失败！" + ex.Message + "错误");
                 }
                 finally
                 {

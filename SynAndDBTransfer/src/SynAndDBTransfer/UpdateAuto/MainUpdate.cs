@@ -29,7 +29,7 @@ namespace SynAndDBTransfer.UpdateAuto
         public void fromLoad()
         {
             string updaterXmlPath = Application.StartupPath + "\\UpdateAuto.xml";
-            string updaterXmlMainVersion = string.Empty;
+            string serverXmlPath = string.Empty;
            
             AppUpdater appu = new AppUpdater();
 
@@ -69,17 +69,17 @@ namespace SynAndDBTransfer.UpdateAuto
                 return;
             }
             Hashtable updateFile = new Hashtable();
-            updaterXmlMainVersion = tempUpdatePath + "UpdateAuto.xml";
-            if (!File.Exists(updaterXmlMainVersion))
+            serverXmlPath = tempUpdatePath + "UpdateAuto.xml";
+            if (!File.Exists(serverXmlPath))
                 return;
-            availableUpdate = appu.CheckForUpdate(updaterXmlMainVersion, updaterXmlPath, out updateFile);
+            availableUpdate = appu.CheckForUpdate(serverXmlPath, updaterXmlPath, out updateFile);
 
             if (availableUpdate > 0)
             {
                 for (int i = 0; i < updateFile.Count; i++)
                 {
                     string[] fileName = (string[])updateFile[i];
-                    AutoUpdateFiles.Add(fileName[0].ToString());
+                    AutoUpdateFiles.Add(fileName[0]);
                 }
                 try
                 {
@@ -108,11 +108,10 @@ namespace SynAndDBTransfer.UpdateAuto
         /// </summary>
         private void DownUpdateFile()
         {
-            WebClient webClient = new WebClient();
             for (int i = 0; i < AutoUpdateFiles.Count; i++)
             {
                 //获取文件名称
-                string fileStrName = AutoUpdateFiles[i].ToString();
+                string fileStrName = AutoUpdateFiles[i];
                 // A name from the server list must stay inside the temp update folder.
                 if (!Path.GetFullPath(tempUpdatePath + fileStrName).StartsWith(Path.GetFullPath(tempUpdatePath), StringComparison.OrdinalIgnoreCase))
                 {
@@ -120,7 +119,7 @@ namespace SynAndDBTransfer.UpdateAuto
                     continue;
                 }
                 //获得欲下载文件的完整URL及文件名
-                string url = "http://" + updateUrl + "/" + AutoUpdateFiles[i].ToString();
+                string url = "http://" + updateUrl + "/" + AutoUpdateFiles[i];
                 long length = 0;//初始长度
                 //创建一个HTTP请求
                 WebRequest req = WebRequest.Create(url);
@@ -131,11 +130,9 @@ namespace SynAndDBTransfer.UpdateAuto
                 try
                 {
                     Stream resStream = res.GetResponseStream();
-                    StreamReader resStreamReader = new StreamReader(resStream);
                     byte[] nbytes = new byte[length];
                     int nLengthWrote = nbytes.Length;
                     int nLengthReaded = 0;
-                    //进度条
                     while (length > 0)
                     {
                         Application.DoEvents();
@@ -146,9 +143,6 @@ namespace SynAndDBTransfer.UpdateAuto
                         }
                         nLengthReaded = nLengthReaded + nReadSize;
                         nLengthWrote = nLengthWrote - nReadSize;
-                        float prosent1 = (float)nLengthReaded / 1024;
-                        float prosent2 = (float)nbytes.Length / 1024;
-                        int danXian = System.Convert.ToInt32((prosent1 / prosent2) * 100);
                     }
                     
                     
@@ -157,12 +151,11 @@ namespace SynAndDBTransfer.UpdateAuto
                     FileStream outStream = new FileStream(path, FileMode.Create, FileAccess.Write);
                     outStream.Write(nbytes, 0, nbytes.Length);
                     resStream.Close();
-                    resStreamReader.Close();
                     outStream.Close();
                 }
                 catch (WebException ex)
                 {
-                    MessageBox.Show("更新文件下载失败！" + ex.Message.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("更新文件下载失败！" + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 finally
                 {
