@@ -235,9 +235,7 @@ namespace SynAndDBTransfer.Common
             try
             {
                 string strSql = "SELECT ParamValue FROM dbo.HotelEnvironmentSettings WHERE ParamCode='DatabaseVersion'";
-                object b = SqlHelper.ExecuteScalar(ConnectionStr
-, CommandType.Text, strSql);
-                return b.ToString();
+                return SqlHelper.ExecuteScalar(ConnectionStr, CommandType.Text, strSql).ToString();
             }
             catch (Exception ex)
             {
@@ -256,9 +254,7 @@ namespace SynAndDBTransfer.Common
             try
             {
                 string strSql = "SELECT HotelName FROM dbo.HotelBaseInfo";
-                object b = SqlHelper.ExecuteScalar(ConnectionStr
-, CommandType.Text, strSql);
-                return b.ToString();
+                return SqlHelper.ExecuteScalar(ConnectionStr, CommandType.Text, strSql).ToString();
             }
             catch (Exception ex)
             {
@@ -280,12 +276,9 @@ namespace SynAndDBTransfer.Common
             {
                 try
                 {
-                    XmlFiles updaterXmlFiles = null;
-                    string edition = "";
                     string mainAppPath = Application.StartupPath + "\\UpdateList.xml";
-                    updaterXmlFiles = new XmlFiles(mainAppPath);
-                    edition = updaterXmlFiles.GetNodeValue("//Version");
-                    return edition;
+                    XmlFiles updaterXmlFiles = new XmlFiles(mainAppPath);
+                    return updaterXmlFiles.GetNodeValue("//Version");
                 }
                 catch (Exception ex)
                 {
@@ -295,7 +288,7 @@ namespace SynAndDBTransfer.Common
         }
         #endregion   
 
-        #region 将所有数据投影到AMD
+        #region 将所有数据投影到MD5
         /// <summary>
         /// 将所有数据投影到MD5
         /// </summary>
@@ -568,12 +561,9 @@ namespace SynAndDBTransfer.Common
             {
                 try
                 {
-                    XmlFiles updaterXmlFiles = null;
-                    string edition = "";
                     string mainAppPath = Application.StartupPath + "\\UpdateList.xml";
-                    updaterXmlFiles = new XmlFiles(mainAppPath);
-                    edition = updaterXmlFiles.GetNodeValue("//Version");
-                    return edition;
+                    XmlFiles updaterXmlFiles = new XmlFiles(mainAppPath);
+                    return updaterXmlFiles.GetNodeValue("//Version");
                 }
                 catch
                 {
