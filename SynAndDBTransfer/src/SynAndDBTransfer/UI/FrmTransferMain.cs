@@ -884,7 +884,7 @@ namespace SynAndDBTransfer.UI
                             {
                                 returndelete = transport.synDData(header, listIdDelete);
                             }
-                            if ((returnnew == 1 || returndelete == 1) && (synData.Values.Count == 0 || returnnew == 1) && (listIdDelete.Count == 0 || returndelete == 1))
+                            if ((returnnew == 1 || returndelete == 1) && EveryUploadReturnedOne())
                             {
                                 listIdNew.Clear();
                                 listIdDelete.Clear();
@@ -1119,7 +1119,8 @@ namespace SynAndDBTransfer.UI
                         // After a rollover, the today baseline built above is dropped. Every row
                         // from the server date onward is then compared against an empty history
                         // and uploaded as new.
-                        if (Convert.ToDateTime(commonMethod.businessTransferDate(item)) < Convert.ToDateTime(serverTime))
+                        bool rolledOver = Convert.ToDateTime(commonMethod.businessTransferDate(item)) < Convert.ToDateTime(serverTime);
+                        if (rolledOver)
                         {
                             listOldTod.Clear();
                             ListOldIdTod.Clear();
@@ -1171,7 +1172,7 @@ namespace SynAndDBTransfer.UI
                             // rollover whose skipped days were sent. Only then are the history files
                             // rewritten, the queues cleared and the ini date advanced. With nothing
                             // to send on the same day, or on failure, all of these stay as they were.
-                            if ((returnnew == 1 || returndelete == 1 || Convert.ToDateTime(commonMethod.businessTransferDate(item)) < Convert.ToDateTime(serverTime)) && (synData.Values.Count == 0 || returnnew == 1) && (listIdDelete.Count == 0 || returndelete == 1))
+                            if ((returnnew == 1 || returndelete == 1 || rolledOver) && EveryUploadReturnedOne())
                             {
                                 ///把对比后实际更新的数据，重新保存在txt文件中,写完后清空dic吧。如果重新转移数据多次。dic文件会越来越大，这里需要做优化处理。
                                 if (File.Exists(URL + "\\TransferInformation\\TransferHistorytxt\\" + item + "Yes.txt"))
@@ -1266,7 +1267,7 @@ namespace SynAndDBTransfer.UI
                             {
                                 returndelete = transport.synDData(header, listIdDelete);
                             }
-                            if ((returnnew == 1 || returndelete == 1) && (synData.Values.Count == 0 || returnnew == 1) && (listIdDelete.Count == 0 || returndelete == 1))
+                            if ((returnnew == 1 || returndelete == 1) && EveryUploadReturnedOne())
                             {
                                 ///把对比后实际更新的数据，重新保存在txt文件中,写完后清空dic把。如果重新转移数据多次。dic文件会越来越大，这里需要做优化处理。
                                 if (File.Exists(URL + "\\TransferInformation\\TransferHistorytxt\\" + item + ".txt"))
@@ -1443,6 +1444,15 @@ namespace SynAndDBTransfer.UI
             // still handed to synData.
             synData.Values = valueList;
             return dictionaryOld;       //返回数据
+        }
+
+        /// <summary>
+        /// Each call that had something to send (synCuData for synData's rows, synDData for
+        /// listIdDelete) returned 1.
+        /// </summary>
+        private bool EveryUploadReturnedOne()
+        {
+            return (synData.Values.Count == 0 || returnnew == 1) && (listIdDelete.Count == 0 || returndelete == 1);
         }
 
         /// <summary>
