@@ -66,5 +66,19 @@ namespace AuToUpdate
             }
             return k;
         }
+
+        /// <summary>
+        /// path在basePath目录之内（清单中的文件名不得指向下载目录以外）
+        /// </summary>
+        public static bool IsInsideFolder(string basePath, string path)
+        {
+            string baseFull = Path.GetFullPath(basePath);
+            if (!baseFull.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            {
+                baseFull += Path.DirectorySeparatorChar;
+            }
+            string full = Path.GetFullPath(path);
+            return full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

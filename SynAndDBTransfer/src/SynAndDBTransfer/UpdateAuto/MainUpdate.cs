@@ -113,7 +113,7 @@ namespace SynAndDBTransfer.UpdateAuto
                 //获取文件名称
                 string fileStrName = AutoUpdateFiles[i];
                 // A name from the server list must stay inside the temp update folder.
-                if (!Path.GetFullPath(tempUpdatePath + fileStrName).StartsWith(Path.GetFullPath(tempUpdatePath), StringComparison.OrdinalIgnoreCase))
+                if (!AppUpdater.IsInsideFolder(tempUpdatePath, tempUpdatePath + fileStrName))
                 {
                     commonMethod.AutoLogMessageToFile("更新文件路径无效：" + fileStrName);
                     continue;
